@@ -207,12 +207,16 @@ namespace nsTelvaFen.Tests
         [Fact]
         public void EndFlushSavesOnFinalize()
         {
-            string szPath = PathOf("flush.ini", "[Win]\nTop=5\n");
+            string szPath = PathOf("flush.ini", "[Win]\nLeft=10\nTop=5\n[Old]\nA=1\n");
 
             DropAndFinalize(szPath, ini => ini.WritePrivateProfileString("Win", "Width", "300"));
+            DropAndFinalize(szPath, ini => ini.DeleteKey("Win", "Left"));
+            DropAndFinalize(szPath, ini => ini.DeleteSection("Old"));
 
             Assert.Equal("300", Read(szPath, "Win", "Width"));
             Assert.Equal("5", Read(szPath, "Win", "Top"));
+            Assert.Equal("none", Read(szPath, "Win", "Left"));
+            Assert.Equal("none", Read(szPath, "Old", "A"));
         }
     }
 }

@@ -790,6 +790,7 @@ namespace nsTelvaFen
                             { 
                                 //Sectionに対する指定Keyを削除
                                 dicOne.Remove(szKey);
+                                m_blModify = true;
                             }
 
                             //存在しない場合は何もしない！！
@@ -856,6 +857,7 @@ namespace nsTelvaFen
                     if (m_dicRoot.ContainsKey(szSection))
                     {
                         m_dicRoot.Remove(szSection);
+                        m_blModify = true;
                     }
                 }
             }
