@@ -190,7 +190,6 @@ namespace nsTelvaFen.Tests
             Assert.Equal("def", ini.GetPrivateProfileString("App", "Key", "def"));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void DropAndFinalize(string szPath, Action<INIFile> act)
         {
             Drop(szPath, act);

@@ -24,7 +24,7 @@ namespace nsSELTALIAString
             int i, nCount;
             byte bytChar;
             bool blMultiByte = false;
-            char[] chrBuffer = new char[bytBuffer.Length];
+            char[] chrBuffer;
 
             //BOMがあれば、BOMで判定
             if (bytBuffer.Length >= 3 && bytBuffer[0] == 0xEF && bytBuffer[1] == 0xBB && bytBuffer[2] == 0xBF)
@@ -41,6 +41,7 @@ namespace nsSELTALIAString
             }
 
             //UTF-8として正しく、マルチバイト文字があるか（flushしないので、末尾で切れた文字は問わない）
+            chrBuffer = new char[bytBuffer.Length];
             try
             {
                 nCount = new UTF8Encoding(false, true).GetDecoder().GetChars(bytBuffer, 0, bytBuffer.Length, chrBuffer, 0, false);
