@@ -188,6 +188,14 @@ namespace nsTelvaFen.Tests
             Assert.False(ini.ReadINIFile());
             Assert.Equal("Error_NotExistFile", ini.ErrorMessage);
             Assert.Equal("def", ini.GetPrivateProfileString("App", "Key", "def"));
+
+            //開けないファイルは読み込み済みにしない
+            string szPath = PathOf("locked.ini", "[App]\nKey=1\n");
+            ini = new INIFile(szPath);
+            using (new FileStream(szPath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Assert.False(ini.ReadINIFile());
+            }
         }
 
         private static void DropAndFinalize(string szPath, Action<INIFile> act)

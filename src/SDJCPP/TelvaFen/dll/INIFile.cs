@@ -200,7 +200,7 @@ namespace nsTelvaFen
                     nReadSize = 0;
 
                     //ファイルを読み込みモードに指定してファイルをオープンし、指定文字数の文字列を取得
-                    using (FileStream fs = new FileStream(m_szFileName, FileMode.Open))
+                    using (FileStream fs = new FileStream(m_szFileName, FileMode.Open, FileAccess.Read))
                     {
                         nReadSize = fs.Read(bytBuffer, 0, 20000);
                     }
@@ -332,6 +332,7 @@ namespace nsTelvaFen
             }
             catch (Exception e)
             {
+                blFlag = false;
                 m_szErrorMessage = e.Message;
             }
 
