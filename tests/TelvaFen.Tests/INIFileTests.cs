@@ -136,6 +136,12 @@ namespace nsTelvaFen.Tests
 
             Assert.Equal("2", Read(szPath, "App", "Key"));
             Assert.Equal("v", Read(szPath, "New", "K"));
+
+            //読み込み前のAddは保存できないので、失敗を返す
+            ini = new INIFile(szPath);
+            Assert.True(ini.Add("App", "Key", "3"));
+            Assert.False(ini.WriteINIFile());
+            Assert.Equal("2", Read(szPath, "App", "Key"));
         }
 
         [Fact]

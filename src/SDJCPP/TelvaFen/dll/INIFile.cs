@@ -417,6 +417,11 @@ namespace nsTelvaFen
                     m_szErrorMessage = nsTelvaFen.Properties.Resources.Error_NotSetFilename;
                 }
             }
+            else if (m_blModify)
+            {
+                //読み込み前のデータは保存できない
+                blFlag = false;
+            }
 
             if (blFlag)
             {
