@@ -163,10 +163,10 @@ namespace nsTelvaFen.Tests
         public void NewFileDropsOldContent()
         {
             string szPath = PathOf("newfile.ini", "[Old]\nA=1\n");
-            INIFile ini = new INIFile(szPath);
+            INIFile ini = new INIFile();
             ini.NewFile = true;
 
-            Assert.True(ini.WritePrivateProfileString("App", "Key", "1"));
+            Assert.True(ini.WritePrivateProfileString("App", "Key", "1", szPath));
             Assert.True(ini.WriteINIFile());
 
             Assert.Equal("1", Read(szPath, "App", "Key"));
@@ -184,6 +184,31 @@ namespace nsTelvaFen.Tests
             Assert.Equal("other", ini.GetPrivateProfileString("App", "Key", "none", szOther));
 
             Assert.Equal("first", Read(szFirst, "App", "Key"));
+
+            //変更のない前回のファイルは書き直さない
+            byte[] bytOther = File.ReadAllBytes(szOther);
+            Assert.Equal("first", ini.GetPrivateProfileString("App", "Key", "none", szFirst));
+            Assert.Equal(bytOther, File.ReadAllBytes(szOther));
+        }
+
+        [Fact]
+        public void EditOtherFile()
+        {
+            string szFirst = PathOf("first.ini", "[App]\nKey=first\n");
+            string szOther = PathOf("other.ini", "[App]\nKey=other\n[Old]\nA=1\n");
+            INIFile ini = new INIFile(szFirst);
+
+            Assert.True(ini.ReadINIFile());
+            Assert.True(ini.WritePrivateProfileString("App", "New", "v", szOther));
+            Assert.True(ini.DeleteKey("App", "Key", szFirst));
+            Assert.True(ini.DeleteSection("Old", szOther));
+            Assert.True(ini.WriteINIFile());
+
+            Assert.Equal("v", Read(szOther, "App", "New"));
+            Assert.Equal("other", Read(szOther, "App", "Key"));
+            Assert.Equal("none", Read(szOther, "Old", "A"));
+            Assert.Equal("none", Read(szFirst, "App", "Key"));
+            Assert.Equal("none", Read(szFirst, "App", "New"));
         }
 
         [Fact]

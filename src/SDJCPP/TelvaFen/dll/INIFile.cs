@@ -505,8 +505,8 @@ namespace nsTelvaFen
                     //請求されたファイルの読み込みを実行
                     else if (szFileName != null && szFileName != m_szFileName)
                     {
-                        //終了時フラッシュが有効なら、前回のファイルを保存
-                        if (m_blEndingBufferFlash)
+                        //終了時フラッシュが有効なら、変更のある前回のファイルを保存
+                        if (m_blEndingBufferFlash && m_blModify)
                         {
                             WriteINIFile();
                         }
@@ -614,8 +614,14 @@ namespace nsTelvaFen
                 {
                     if (!m_blNewFile)
                     {
-                        if (!m_blReadFile)
+                        if (!m_blReadFile || szFileName != m_szFileName)
                         {
+                            //別のファイル名なら、終了時フラッシュが有効で変更のある前回のファイルを保存
+                            if (m_blEndingBufferFlash && m_blModify)
+                            {
+                                WriteINIFile();
+                            }
+
                             //初回呼び出しなら本クラスのメンバーに呼び出し元ファイル名を代入。ReadINIFile実行！
                             m_szFileName = szFileName;
 
@@ -629,6 +635,7 @@ namespace nsTelvaFen
                     }
                     else 
                     {
+                        m_szFileName = szFileName;
                         InitMemberDictionary();
                         m_blReadFile = true;
                         m_blModify = false;
@@ -772,8 +779,14 @@ namespace nsTelvaFen
                 }
                 else if (szSection.Length != 0)
                 {
-                    if (!m_blReadFile)
+                    if (!m_blReadFile || szFileName != m_szFileName)
                     {
+                        //別のファイル名なら、終了時フラッシュが有効で変更のある前回のファイルを保存
+                        if (m_blEndingBufferFlash && m_blModify)
+                        {
+                            WriteINIFile();
+                        }
+
                         //初回呼び出しなら本クラスのメンバーに呼び出し元ファイル名を代入。ReadINIFile実行！
                         m_szFileName = szFileName;
 
@@ -845,8 +858,14 @@ namespace nsTelvaFen
                 }
                 else if (szSection.Length != 0)
                 {
-                    if (!m_blReadFile)
+                    if (!m_blReadFile || szFileName != m_szFileName)
                     {
+                        //別のファイル名なら、終了時フラッシュが有効で変更のある前回のファイルを保存
+                        if (m_blEndingBufferFlash && m_blModify)
+                        {
+                            WriteINIFile();
+                        }
+
                         //初回呼び出しなら本クラスのメンバーに呼び出し元ファイル名を代入。ReadINIFile実行！
                         m_szFileName = szFileName;
 
