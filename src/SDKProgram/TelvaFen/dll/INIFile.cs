@@ -202,7 +202,7 @@ namespace nsTelvaFen
                     //ファイルを読み込みモードに指定してファイルをオープンし、指定文字数の文字列を取得
                     using (FileStream fs = new FileStream(m_szFileName, FileMode.Open, FileAccess.Read))
                     {
-                        nReadSize = fs.Read(bytBuffer, 0, 20000);
+                        nReadSize = fs.Read(bytBuffer, 0, bytBuffer.Length);
                     }
 
                     InitMemberDictionary();
@@ -318,7 +318,7 @@ namespace nsTelvaFen
                             {
                                 if (sr != null)
                                 {
-                                    ((IDisposable)sr).Dispose();
+                                    sr.Dispose();
                                 }
                             }
                         }
@@ -401,7 +401,7 @@ namespace nsTelvaFen
                         {
                             if (sw != null)
                             {
-                                ((IDisposable)sw).Dispose();
+                                sw.Dispose();
                             }
                         }
                     }
